@@ -18,21 +18,6 @@ using Microsoft.Win32;
 */
 internal unsafe partial class Module
 {
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void delete(void* pMemory);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe UInt16* wcscpy(UInt16* szDest, UInt16* szSource);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe UInt32 wcslen(UInt16* szString);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* @new(UInt32 uSize);
     
     /*
     	Function : DllMain
@@ -650,11 +635,13 @@ internal unsafe partial class Module
             hCheck = new System.IntPtr(*(Int32*)((System.Byte*)lf+4));
             if (((GCHandle)hCheck).Target != null)
             {                
-                // Both branches build the value the same way, so the UTF-8 setting has no effect
-                // on what is sent here.
+                // With UTF-8 on, the value arrives as NUL-terminated UTF-8 bytes.
                 if (g_bUseUTF8)
                 {
-		            sValue = new System.String((System.Char*)szValue);
+		            System.Int32 iLen = 0;
+		            while (((System.Byte*)szValue)[iLen] != 0)
+		                iLen = iLen + 1;
+		            sValue = new System.String((System.SByte*)szValue, 0, iLen, System.Text.Encoding.UTF8);
                 }
                 else
                     sValue = new System.String((System.Char*)szValue);
@@ -1583,5 +1570,115 @@ internal unsafe partial class Module
         }
 
         return sDisplayName;
+    }
+
+    /////////////////////////////////////////////////////////////////////////
+	// Globals
+	/////////////////////////////////////////////////////////////////////////
+
+    // The native block holding the framework: a GCHandle to the SellazaAct7FW in bytes 4..7.
+    static unsafe void* lf;
+    static unsafe System.UInt16* g_tcLastError;
+    static System.Int32 g_iExceptionType;
+    static unsafe System.UInt16* g_tcErrorLogPath;
+    static System.Boolean g_bUseUTF8;
+
+    /*
+    	Function : Open()
+
+    	Purpose  : Creates the framework on the first call, then logs on to
+    			   the act database and opens every table.
+
+    */
+    [return: MarshalAs(UnmanagedType.U1)]
+    static unsafe public System.Boolean Open(System.UInt16* szDatabase, System.UInt16* szUser, System.UInt16* szPassword)
+    {
+        System.IntPtr hCheck;
+        System.IntPtr hFramework;
+        System.Boolean bResult;
+
+        bResult = false;
+	    if (lf == null)
+	    {
+	        lf = @new(8u);
+	        *(Int32*)((System.Byte*)lf+4) = GCHandle.ToIntPtr(GCHandle.Alloc(new SellazaAct7FW())).ToInt32();
+	    }
+
+	    hCheck = default(System.IntPtr);
+	    hCheck = new System.IntPtr(*(Int32*)((System.Byte*)lf+4));
+	    if (((GCHandle)hCheck).Target != null)
+	    {
+	        hFramework = default(System.IntPtr);
+	        hFramework = new System.IntPtr(*(Int32*)((System.Byte*)lf+4));
+	        bResult = ((SellazaAct7FW)((GCHandle)hFramework).Target).Open(new System.String((System.Char*)szDatabase), new System.String((System.Char*)szUser), new System.String((System.Char*)szPassword));
+	    }
+	    return bResult;
+    }
+
+    /*
+    	Function : GetFieldList()
+
+    	Purpose  : Returns the field list of a type, one CreateFieldInfo
+    				entry per field.
+
+    */
+    [return: MarshalAs(UnmanagedType.U1)]
+    static unsafe public System.Boolean GetFieldList(System.SByte cType, System.UInt16* szRes, System.Int32 iResLen)
+    {
+        System.IntPtr hCheck;
+        System.String sList;
+        System.Boolean bResult;
+
+        bResult = false;
+	    if (szRes != null && iResLen > 0)
+	        *(System.Int16*)szRes = 0;
+
+	    if (lf != null)
+        {
+	        hCheck = default(System.IntPtr);
+	        hCheck = new System.IntPtr(*(Int32*)((System.Byte*)lf+4));
+	        if (((GCHandle)hCheck).Target != null)
+	        {
+		        sList = GetFrameworkTarget((System.Byte*)lf+4).GetFieldList(cType);
+		        SystemString_To_TCharArray (sList, szRes, iResLen);
+		        bResult = (sList != null);
+	        }
+        }
+	    return bResult;
+    }
+
+    /*
+    	Function : SellazaLogWrite()
+
+    	Purpose  : Writes a trace line.
+
+    */
+    static public void SellazaLogWrite(System.String sText)
+    {
+        System.Diagnostics.Trace.WriteLine(sText);
+    }
+
+    /*
+    	Function : SellazaErrorLogWrite()
+
+    	Purpose  : Keeps the error as the last error (type 1 when an exception
+    				is given) and appends it to the error log file once
+    				SetErrorLogPath has set one.
+
+    */
+    static unsafe public void SellazaErrorLogWrite(System.String sError, System.Exception e)
+    {
+        if (g_tcLastError != null)
+            delete(g_tcLastError);
+
+        g_tcLastError = ((UInt16*) @new ((UInt32)sError.Length * 2u + 2u));
+        fixed (System.Char* szError = sError)
+            wcscpy(g_tcLastError, (UInt16*)szError);
+
+        g_iExceptionType = (e != null) ? 1 : 0;
+
+        SellazaLogWrite(sError);
+        if (g_tcErrorLogPath != null)
+            System.IO.File.AppendAllText(new System.String((System.Char*)g_tcErrorLogPath), sError + System.Environment.NewLine);
     }
 }

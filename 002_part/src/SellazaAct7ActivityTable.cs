@@ -3,7 +3,6 @@ using SellazaAct7Lists;
 using Act.Framework;
 using Act.Framework.Activities;
 using Act.Framework.Contacts;
-using Act.Framework.Events;
 using Act.Framework.Histories;
 using Act.Framework.MutableEntities;
 
@@ -120,5 +119,233 @@ internal partial class SellazaAct7ActivityTable : SellazaAct7Table
 			Module.SellazaLogWrite("Returning NULL");
 		}
 		return pRet;
+	}
+
+	//##################################################
+	//SellazaAct7ActivityTable
+	//
+	//##################################################
+	public SellazaAct7ActivityTable(ActFramework pActFW) : base(pActFW)
+	{
+		//## INIT ##
+		m_pActivity			= null;
+		m_pActivityTemplate	= null;
+		m_pActivityListSplit	= null;
+
+		//## Build Activity List ##
+		m_pActivities		= new ListManager(pActFW, 'A');
+		// The date window takes in every activity.
+		m_dtStartFilter		= DateTime.MinValue;
+		m_dtEndFilter		= DateTime.MaxValue;
+	}
+
+	//##################################################
+	//Open
+	//
+	//##################################################
+	public override bool Open()
+	{
+		// The list is built by RefreshTable, which the framework calls after Open.
+		return true;
+	}
+	//##################################################
+	//Sort
+	//
+	//##################################################
+	public override bool Sort(string sTypes, string sField, bool bAscending)
+	{
+		// sTypes: the activity type ids to list, comma-separated; empty lists every type.
+		m_sSortTypes		= sTypes;
+		m_sSortField		= sField;
+		m_bSortAscending	= bAscending;
+		return RefreshTable();
+	}
+	public override bool Sort(string sField, bool bAscending)
+	{
+		return Sort("", sField, bAscending);
+	}
+	//##################################################
+	//GetFieldList
+	//
+	//##################################################
+	public override System.Collections.ArrayList GetFieldList()
+	{
+		return InternalGetFieldList(m_pActFW.Activities.GetFieldDescriptors(), "Activity", m_bSortFieldList);
+	}
+	//##################################################
+	//GetCount
+	//
+	//##################################################
+	public override int GetCount()
+	{
+		return m_pActivities.Count;
+	}
+	//##################################################
+	//MoveXX
+	//
+	//##################################################
+	public override bool MoveFirst()
+	{
+		return MoveToPos(0);
+	}
+	public override bool MoveNext()
+	{
+		return MoveToPos(m_iDBPos + 1);
+	}
+	public override bool MoveToPos(int iPos)
+	{
+		m_pActivity = (Activity)InternalMoveToPos(m_pActivities, iPos);
+		return (m_pActivity != null);
+	}
+	public override bool MoveToRecord(string sId)
+	{
+		return MoveToPos(m_pActivities.IndexOf(sId));
+	}
+	//##################################################
+	//GetFieldAsXX
+	//
+	//##################################################
+	public override string GetFieldAsString(string sFieldName)
+	{
+		return InternalGetFieldAsString(m_pActFW.Activities.GetFieldDescriptor(sFieldName), GetEditedActivity());
+	}
+	public override DateTime GetFieldAsDate(string sFieldName)
+	{
+		return InternalGetFieldAsDate(m_pActFW.Activities.GetFieldDescriptor(sFieldName), GetEditedActivity());
+	}
+	public override int GetFieldAsInt(string sFieldName)
+	{
+		return InternalGetFieldAsInt(m_pActFW.Activities.GetFieldDescriptor(sFieldName), GetEditedActivity());
+	}
+	public override bool GetFieldAsBool(string sFieldName)
+	{
+		return InternalGetFieldAsBool(m_pActFW.Activities.GetFieldDescriptor(sFieldName), GetEditedActivity());
+	}
+	//##################################################
+	//SetField(db_type)
+	//
+	//##################################################
+	public override bool SetField(string sFieldName, ref bool bValue)
+	{
+		return InternalSetField(m_pActFW.Activities.GetFieldDescriptor(sFieldName), GetEditedActivity(), ref bValue);
+	}
+	public override bool SetField(string sFieldName, ref int iValue)
+	{
+		return InternalSetField(m_pActFW.Activities.GetFieldDescriptor(sFieldName), GetEditedActivity(), ref iValue);
+	}
+	public override bool SetField(string sFieldName, ref DateTime dValue)
+	{
+		return InternalSetField(m_pActFW.Activities.GetFieldDescriptor(sFieldName), GetEditedActivity(), ref dValue);
+	}
+	public override bool SetField(string sFieldName, string sValue)
+	{
+		return InternalSetField(m_pActFW.Activities.GetFieldDescriptor(sFieldName), GetEditedActivity(), sValue);
+	}
+	//##################################################
+	//User Actions
+	//
+	//##################################################
+	public override bool AddRecord()
+	{
+		// A new activity is filled on the template until it is saved.
+		m_pActivityTemplate	= new ActivityTemplate(m_pActFW);
+		m_bAddingRecord		= true;
+		return true;
+	}
+	public override bool SaveRecord()
+	{
+		Activity pActivity;
+		pActivity = GetEditedActivity();
+		if (!InternalSaveRecord(pActivity))
+			return false;
+
+		m_pActivity		= pActivity;
+		m_pActivityTemplate	= null;
+		return true;
+	}
+	public override bool CancelRecord()
+	{
+		m_pActivityTemplate	= null;
+		m_pActivity		= (Activity)InternalCancelRecord(m_pActivities, m_pActivity);
+		return true;
+	}
+	public override bool DeleteRecord(string sID, bool bDeleteChildren)
+	{
+		return InternalDeleteRecord(m_pActivities, sID, bDeleteChildren);
+	}
+	//##################################################
+	//RefreshTable
+	//
+	//##################################################
+	public override bool RefreshTable()
+	{
+		try
+		{
+			// The split loads the activities of the types asked for, in the sort order.
+			m_pActivityListSplit = new SellazaActivityListSplit(null, new ActivitySortCriteria(m_sSortField, m_bSortAscending), m_sSortTypes, m_pActivities, m_pActFW, m_dtStartFilter, m_dtEndFilter);
+		}
+		catch (Exception e)
+		{
+			Module.SellazaErrorLogWrite(e.ToString(), e);
+			return false;
+		}
+
+		InternalRefresh(m_pActivities, m_pActivity);
+		return string.IsNullOrEmpty(m_sSortField) || (m_pActFW.Activities.GetFieldDescriptor(m_sSortField) != null);
+	}
+	//##################################################
+	//CompleteRecord
+	//
+	//Clears the activity and records a history of type sCode, linked as the activity was;
+	//with bCompleteChildren, the activities linked to it too.
+	//##################################################
+	public override bool CompleteRecord(string sID, bool bCompleteChildren, string sCode)
+	{
+		bool bRet;
+		bRet = false;
+
+		try
+		{
+			Activity pActivity;
+			HistoryType pType;
+			pActivity	= (Activity)new ListManager(m_pActFW, 'A').Find(sID);
+			pType		= GetHistoryType(int.Parse(sCode));
+			if ((pActivity != null) && (pType != null))
+			{
+				if (bCompleteChildren)
+				{
+					foreach (MutableEntity pChild in pActivity.GetLinkedEntities())
+					{
+						if (pChild is Activity)
+							CompleteRecord(pChild.ID.ToString(), true, sCode);
+					}
+				}
+
+				History pHistory;
+				pHistory = m_pActFW.Histories.Create();
+				m_pActFW.Histories.GetFieldDescriptor("Type").SetValue(pHistory, pType.HistoryTypeId);
+				foreach (MutableEntity pLink in pActivity.GetLinks())
+					pHistory.Link(pLink);
+
+				pHistory.Update();
+				pActivity.Delete();
+				bRet = true;
+			}
+		}
+		catch (Exception e)
+		{
+			Module.SellazaErrorLogWrite(e.ToString(), e);
+		}
+
+		return bRet;
+	}
+	//##################################################
+	//GetEditedActivity
+	//
+	//The template while a record is added, else the current activity.
+	//##################################################
+	protected Activity GetEditedActivity()
+	{
+		return m_bAddingRecord ? m_pActivityTemplate : m_pActivity;
 	}
 }

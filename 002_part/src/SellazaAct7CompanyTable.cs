@@ -1,12 +1,11 @@
 using System;
+using System.Collections;
 using SellazaAct7Lists;
 using Act.Framework;
 using Act.Framework.Contacts;
 using Act.Framework.Companies;
 using Act.Framework.ComponentModel;
 using Act.Framework.Groups;
-using Act.Framework.Views;
-using Act.Framework.Shared.Collections;
 
 
 //##################################################
@@ -148,5 +147,132 @@ internal partial class SellazaAct7CompanyTable : SellazaAct7Table
 	{
 		// No company-specific flags; all handling is left to the base class.
 		return base.SetFlag(sFlag, bValue);
+	}
+
+	//##################################################
+	//Open
+	//
+	//##################################################
+	public override bool Open()
+	{
+		// The list is built by RefreshTable, which the framework calls after Open.
+		return true;
+	}
+	//##################################################
+	//Sort
+	//
+	//##################################################
+	public override bool Sort(string sField, bool bAscending)
+	{
+		m_sSortField		= sField;
+		m_bSortAscending	= bAscending;
+		return RefreshTable();
+	}
+	//##################################################
+	//GetFieldList
+	//
+	//##################################################
+	public override ArrayList GetFieldList()
+	{
+		return InternalGetFieldList(m_pActFW.Companies.GetFieldDescriptors(), "Company", m_bSortFieldList);
+	}
+	//##################################################
+	//GetCount
+	//
+	//##################################################
+	public override int GetCount()
+	{
+		return m_pCompanies.Count;
+	}
+	//##################################################
+	//MoveXX
+	//
+	//##################################################
+	public override bool MoveFirst()
+	{
+		return MoveToPos(0);
+	}
+	public override bool MoveNext()
+	{
+		return MoveToPos(m_iDBPos + 1);
+	}
+	public override bool MoveToPos(int iPos)
+	{
+		m_pCompany = (Company)InternalMoveToPos(m_pCompanies, iPos);
+		return (m_pCompany != null);
+	}
+	public override bool MoveToRecord(string sId)
+	{
+		return MoveToPos(m_pCompanies.IndexOf(sId));
+	}
+	//##################################################
+	//GetFieldAsString
+	//
+	//##################################################
+	public override string GetFieldAsString(string sFieldName)
+	{
+		return InternalGetFieldAsString(GetFieldDescriptor(sFieldName), m_pCompany);
+	}
+	//##################################################
+	//SetField(string)
+	//
+	//##################################################
+	public override bool SetField(string sFieldName, string sValue)
+	{
+		return InternalSetField(GetFieldDescriptor(sFieldName), m_pCompany, sValue);
+	}
+	//##################################################
+	//AddRecord
+	//
+	//##################################################
+	public override bool AddRecord()
+	{
+		m_pCompany		= m_pActFW.Companies.Create();
+		m_bAddingRecord	= true;
+		return true;
+	}
+	//##################################################
+	//SaveRecord
+	//
+	//##################################################
+	public override bool SaveRecord()
+	{
+		return InternalSaveRecord(m_pCompany);
+	}
+	//##################################################
+	//CancelRecord
+	//
+	//##################################################
+	public override bool CancelRecord()
+	{
+		m_pCompany = (Company)InternalCancelRecord(m_pCompanies, m_pCompany);
+		return true;
+	}
+	//##################################################
+	//DeleteRecord
+	//
+	//##################################################
+	public override bool DeleteRecord(string sID, bool bDeleteChildren)
+	{
+		return InternalDeleteRecord(m_pCompanies, sID, bDeleteChildren);
+	}
+	//##################################################
+	//RefreshTable
+	//
+	//##################################################
+	public override bool RefreshTable()
+	{
+		bool bRet;
+		bRet = m_pCompanies.Load(m_sSortField, m_bSortAscending);
+		InternalRefresh(m_pCompanies, m_pCompany);
+		return bRet;
+	}
+	//##################################################
+	//GetFieldDescriptor
+	//
+	//##################################################
+	protected DBFieldDescriptor GetFieldDescriptor(string sFieldName)
+	{
+		return m_pActFW.Companies.GetFieldDescriptor(sFieldName);
 	}
 }

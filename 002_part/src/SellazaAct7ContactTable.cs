@@ -3,10 +3,8 @@ using System.Collections;
 using SellazaAct7Lists;
 using Act.Framework;
 using Act.Framework.Contacts;
+using Act.Framework.ComponentModel;
 using Act.Framework.MutableEntities;
-using Act.Framework.Views;
-using Act.Framework.Search;
-using Act.Shared.Collections;
 
 //##################################################
 //SellazaAct7ContactTable
@@ -167,5 +165,157 @@ internal partial class SellazaAct7ContactTable : SellazaAct7Table
 	public void SetParentContact(Contact pContact)
 	{
 		m_pParentContact = pContact;
+	}
+
+	//##################################################
+	//Open
+	//
+	//##################################################
+	public override bool Open()
+	{
+		// The list is built by RefreshTable, which the framework calls after Open.
+		return true;
+	}
+	//##################################################
+	//Sort
+	//
+	//##################################################
+	public override bool Sort(string sField, bool bAscending)
+	{
+		m_sSortField		= sField;
+		m_bSortAscending	= bAscending;
+		return RefreshTable();
+	}
+	//##################################################
+	//GetFieldList
+	//
+	//bSort: sorted by display name when SortFieldList is set.
+	//##################################################
+	public ArrayList GetFieldList(bool bSort)
+	{
+		return InternalGetFieldList(m_pActFW.Contacts.GetFieldDescriptors(), "Contact", bSort && m_bSortFieldList);
+	}
+	//##################################################
+	//GetCount
+	//
+	//##################################################
+	public override int GetCount()
+	{
+		return m_pContacts.Count;
+	}
+	//##################################################
+	//MoveXX
+	//
+	//##################################################
+	public override bool MoveFirst()
+	{
+		return MoveToPos(0);
+	}
+	public override bool MoveNext()
+	{
+		return MoveToPos(m_iDBPos + 1);
+	}
+	public override bool MoveToPos(int iPos)
+	{
+		m_pContact = (Contact)InternalMoveToPos(m_pContacts, iPos);
+		return (m_pContact != null);
+	}
+	public override bool MoveToRecord(string sId)
+	{
+		return MoveToPos(m_pContacts.IndexOf(sId));
+	}
+	//##################################################
+	//GetFieldAsXX
+	//
+	//##################################################
+	public override string GetFieldAsString(string sFieldName)
+	{
+		return InternalGetFieldAsString(GetFieldDescriptor(sFieldName), m_pContact);
+	}
+	public override DateTime GetFieldAsDate(string sFieldName)
+	{
+		return InternalGetFieldAsDate(GetFieldDescriptor(sFieldName), m_pContact);
+	}
+	public override int GetFieldAsInt(string sFieldName)
+	{
+		return InternalGetFieldAsInt(GetFieldDescriptor(sFieldName), m_pContact);
+	}
+	public override byte[] GetFieldAsBinary(string sName)
+	{
+		return InternalGetFieldAsBinary(GetFieldDescriptor(sName), m_pContact);
+	}
+	//##################################################
+	//SetField(string)
+	//
+	//##################################################
+	public override bool SetField(string sFieldName, string sValue)
+	{
+		return InternalSetField(GetFieldDescriptor(sFieldName), m_pContact, sValue);
+	}
+	//##################################################
+	//AddRecord
+	//
+	//##################################################
+	public override bool AddRecord()
+	{
+		m_pContact		= m_pActFW.Contacts.Create();
+		m_bAddingRecord	= true;
+		return true;
+	}
+	//##################################################
+	//SaveRecord
+	//
+	//##################################################
+	public override bool SaveRecord()
+	{
+		// A new secondary contact belongs to the parent contact.
+		if (m_bAddingRecord && m_bIsSecondary && (m_pParentContact != null))
+			m_pContact.Link(m_pParentContact);
+
+		return InternalSaveRecord(m_pContact);
+	}
+	//##################################################
+	//CancelRecord
+	//
+	//##################################################
+	public override bool CancelRecord()
+	{
+		m_pContact = (Contact)InternalCancelRecord(m_pContacts, m_pContact);
+		return true;
+	}
+	//##################################################
+	//DeleteRecord
+	//
+	//##################################################
+	public override bool DeleteRecord(string sID, bool bDeleteChildren)
+	{
+		return InternalDeleteRecord(m_pContacts, sID, bDeleteChildren);
+	}
+	//##################################################
+	//RefreshTable
+	//
+	//##################################################
+	public override bool RefreshTable()
+	{
+		bool bRet;
+		bRet = m_pContacts.Load(m_sSortField, m_bSortAscending);
+
+		// The secondary table lists the contacts linked to its parent contact, the contact table
+		// the contacts that are no one's secondary.
+		if (m_bIsSecondary)
+			m_pContacts.Keep(delegate(MutableEntity p) { return (m_pParentContact != null) && p.IsLinkedTo(m_pParentContact); });
+		else
+			m_pContacts.Keep(delegate(MutableEntity p) { return !Array.Exists(p.GetLinks(), delegate(MutableEntity l) { return l is Contact; }); });
+
+		InternalRefresh(m_pContacts, m_pContact);
+		return bRet;
+	}
+	//##################################################
+	//GetFieldDescriptor
+	//
+	//##################################################
+	protected DBFieldDescriptor GetFieldDescriptor(string sFieldName)
+	{
+		return m_pActFW.Contacts.GetFieldDescriptor(sFieldName);
 	}
 }

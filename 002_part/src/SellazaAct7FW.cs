@@ -2,23 +2,16 @@ using System;
 using System.Collections;
 
 using Act.Framework;
-using Act.Framework.Configuration;
 using Act.Framework.Companies;
 using Act.Framework.Contacts;
 using Act.Framework.ComponentModel;
 using Act.Framework.Database;
-using Act.Framework.Events;
-using Act.Framework.Layout;
 using Act.Framework.Notes;
 using Act.Framework.Opportunities;
-using Act.Framework.Shared.Collections;
-using Act.Framework.Scheduling;
-using Act.Framework.Gateway;
 using Act.Framework.MutableEntities;
 using Act.Framework.Groups;
 using Act.Framework.Histories;
 using Act.Framework.Activities;
-using Act.Framework.Shared;
 
 //##################################################
 //SellazaAct7FW
@@ -102,5 +95,374 @@ internal class SellazaAct7FW
 		// before returning.
 		GC.Collect();
 		GC.WaitForPendingFinalizers();
+	}
+
+	//##################################################
+	//Open
+	//
+	//Logs on to the database and opens every table.
+	//##################################################
+	public bool Open(string sDatabase, string sUser, string sPassword)
+	{
+		bool bRet;
+
+		try
+		{
+			m_pActFW.LogOn(sDatabase, sUser, sPassword);
+		}
+		catch (Exception e)
+		{
+			Module.SellazaErrorLogWrite(e.Message, e);
+			return false;
+		}
+
+		bRet = true;
+		foreach (SellazaAct7Table pTable in GetTables())
+		{
+			bRet = pTable.Open() && pTable.RefreshTable() && bRet;
+		}
+		return bRet;
+	}
+
+	//##################################################
+	//IsOpen
+	//
+	//##################################################
+	public bool IsOpen()
+	{
+		return m_pActFW.IsLoggedOn;
+	}
+
+	//##################################################
+	//GetTable
+	//
+	//The table for a type code; null for an unknown one.
+	//##################################################
+	protected SellazaAct7Table GetTable(sbyte cType)
+	{
+		switch ((char)cType)
+		{
+			case 'A': return m_pContactTable;
+			case 'C': return m_pCompanyTable;
+			case 'D': return m_pDateBookTable;
+			case 'T': return m_pToDoTable;
+			case 'G': return m_pGroupTable;
+			case 'H': return m_pHistoryTable;
+			case 'N': return m_pNoteTable;
+			case 'O': return m_pOpportunityTable;
+			case 'M': return m_pMemoTable;
+			case 'S':
+				// Secondary contacts are those of the current contact.
+				((SellazaAct7ContactTable)m_pSecondaryContactTable).SetParentContact(((SellazaAct7ContactTable)m_pContactTable).GetContact());
+				m_pSecondaryContactTable.RefreshTable();
+				return m_pSecondaryContactTable;
+			default: return null;
+		}
+	}
+
+	//##################################################
+	//GetTables
+	//
+	//##################################################
+	protected SellazaAct7Table[] GetTables()
+	{
+		return new SellazaAct7Table[] { m_pContactTable, m_pDateBookTable, m_pToDoTable, m_pNoteTable, m_pHistoryTable,
+			m_pSecondaryContactTable, m_pMemoTable, m_pOpportunityTable, m_pCompanyTable, m_pGroupTable };
+	}
+
+	//##################################################
+	//RefreshTables
+	//
+	//A record saved, deleted or completed on one table may show in the others.
+	//##################################################
+	protected void RefreshTables()
+	{
+		foreach (SellazaAct7Table pTable in GetTables())
+		{
+			pTable.RefreshTable();
+		}
+	}
+
+	//##################################################
+	//Sort
+	//
+	//##################################################
+	public bool Sort(sbyte cType, string sField, bool bAscending)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.Sort(sField, bAscending);
+	}
+	public bool Sort(sbyte cType, string sTypes, string sField, bool bAscending)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.Sort(sTypes, sField, bAscending);
+	}
+	// Only the records linked to the parent record of type cParentType and id sData.
+	public bool Sort(sbyte cType, sbyte cParentType, string sData, string sField, bool bAscending)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		MutableEntity pParent = new SellazaAct7Lists.ListManager(m_pActFW, (char)Module.ToHelperDllType(cParentType)).Find(sData);
+		return (pTable != null) && (pParent != null) && pTable.Sort(pParent, sField, bAscending);
+	}
+
+	//##################################################
+	//SetFlag
+	//
+	//##################################################
+	public bool SetFlag(sbyte cType, string sFlag, bool bValue)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.SetFlag(sFlag, bValue);
+	}
+
+	//##################################################
+	//GetFieldList
+	//
+	//##################################################
+	public string GetFieldList(sbyte cType)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) ? string.Concat(pTable.GetFieldList().ToArray()) : null;
+	}
+
+	//##################################################
+	//GetCount
+	//
+	//##################################################
+	public int GetCount(sbyte cType)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) ? pTable.GetCount() : -1;
+	}
+
+	//##################################################
+	//MoveXX
+	//
+	//##################################################
+	public bool MoveFirst(sbyte cType)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.MoveFirst();
+	}
+	public bool MoveNext(sbyte cType)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.MoveNext();
+	}
+	public bool MoveToPos(sbyte cType, int iPos)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.MoveToPos(iPos);
+	}
+	public bool MoveToRecord(sbyte cType, string sId)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.MoveToRecord(sId);
+	}
+
+	//##################################################
+	//GetFieldAsXX
+	//
+	//##################################################
+	public string GetFieldAsString(sbyte cType, string sFieldName)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) ? pTable.GetFieldAsString(sFieldName) : null;
+	}
+	public DateTime GetFieldAsDate(sbyte cType, string sFieldName)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) ? pTable.GetFieldAsDate(sFieldName) : DateTime.MinValue;
+	}
+	public int GetFieldAsInt(sbyte cType, string sFieldName)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) ? pTable.GetFieldAsInt(sFieldName) : 0;
+	}
+	public bool GetFieldAsBool(sbyte cType, string sFieldName)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.GetFieldAsBool(sFieldName);
+	}
+	public double GetFieldAsDouble(sbyte cType, string sFieldName)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) ? pTable.GetFieldAsDouble(sFieldName) : -1;
+	}
+	public byte[] GetFieldAsBinary(sbyte cType, string sFieldName)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) ? pTable.GetFieldAsBinary(sFieldName) : null;
+	}
+
+	//##################################################
+	//SetField(db_type)
+	//
+	//##################################################
+	public bool SetField(sbyte cType, string sFieldName, string sValue)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.SetField(sFieldName, sValue);
+	}
+	public bool SetField(sbyte cType, string sFieldName, DateTime dValue)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.SetField(sFieldName, ref dValue);
+	}
+	public bool SetField(sbyte cType, string sFieldName, int iValue)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.SetField(sFieldName, ref iValue);
+	}
+	public bool SetField(sbyte cType, string sFieldName, bool bValue)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.SetField(sFieldName, ref bValue);
+	}
+	public bool SetField(sbyte cType, string sFieldName, double dValue)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.SetField(sFieldName, ref dValue);
+	}
+	public bool SetField(sbyte cType, string sFieldName, byte[] cbValue)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.SetField(sFieldName, cbValue);
+	}
+
+	//##################################################
+	//User Actions
+	//
+	//##################################################
+	public bool AddRecord(sbyte cType)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.AddRecord();
+	}
+	public bool EditRecord(sbyte cType)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) && pTable.EditRecord();
+	}
+	// bSaveRecord false cancels: a new record is dropped, edits are undone.
+	public bool SaveRecord(sbyte cType, bool bSaveRecord)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		bool bRet = (pTable != null) && (bSaveRecord ? pTable.SaveRecord() : pTable.CancelRecord());
+		RefreshTables();
+		return bRet;
+	}
+	public bool DeleteRecord(sbyte cType, string sId, bool bDeleteChildren)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		bool bRet = (pTable != null) && pTable.DeleteRecord(sId, bDeleteChildren);
+		RefreshTables();
+		return bRet;
+	}
+	public bool CompleteRecord(sbyte cType, string sId, bool bCompleteChildren, string sCode)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		bool bRet = (pTable != null) && pTable.CompleteRecord(sId, bCompleteChildren, sCode);
+		RefreshTables();
+		return bRet;
+	}
+
+	//##################################################
+	//Users
+	//
+	//##################################################
+	// Display names, or login names with bGetLoginName, each ended by "\n".
+	public string GetUserList(bool bGetLoginName)
+	{
+		string sRet = "";
+		foreach (User pUser in m_pActFW.Users.Users)
+		{
+			sRet += (bGetLoginName ? pUser.LoginName : pUser.DisplayName) + "\n";
+		}
+		return sRet;
+	}
+	// The ID of the user with that display or login name; empty for none.
+	public string GetUserId(string sUserName)
+	{
+		foreach (User pUser in m_pActFW.Users.Users)
+		{
+			if (pUser.DisplayName == sUserName || pUser.LoginName == sUserName)
+				return pUser.ID.ToString();
+		}
+		return "";
+	}
+
+	//##################################################
+	//Groups
+	//
+	//##################################################
+	// "ID\tName\n" for each group.
+	public string GetGroupList()
+	{
+		string sRet = "";
+		foreach (MutableEntity pGroup in m_pActFW.Groups.GetEntities())
+		{
+			sRet += pGroup.ID.ToString() + "\t" + m_pActFW.Groups.GetFieldDescriptor("Name").GetValue(pGroup) + "\n";
+		}
+		return sRet;
+	}
+	// "id\nid\n": those groups, in that order, become the group list of the contact, company and
+	// opportunity tables.
+	public bool SetGroups(string sGroups)
+	{
+		ArrayList gGroups = new ArrayList();
+		foreach (string sId in sGroups.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+		{
+			Group pGroup = FindGroup(sId.Trim());
+			if (pGroup == null)
+				return false;
+			gGroups.Add(pGroup);
+		}
+
+		m_gGroups = gGroups;
+		foreach (SellazaAct7Table pTable in new SellazaAct7Table[] { m_pContactTable, m_pCompanyTable, m_pOpportunityTable })
+		{
+			pTable.SetGroups(m_gGroups);
+			pTable.RefreshTable();
+		}
+		return true;
+	}
+	// Records saved new on the contact, company and opportunity tables join this group.
+	public bool SetDefaultGroup(string sId)
+	{
+		Group pGroup = FindGroup(sId);
+		if (pGroup == null)
+			return false;
+
+		foreach (SellazaAct7Table pTable in new SellazaAct7Table[] { m_pContactTable, m_pCompanyTable, m_pOpportunityTable })
+		{
+			pTable.SetDefaultGroup(pGroup);
+		}
+		return true;
+	}
+	public int GetGroupCount(sbyte cType)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) ? pTable.GetGroupCount() : -1;
+	}
+	public int GetCurrentGroupIndex(sbyte cType)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		return (pTable != null) ? pTable.GetCurrentGroupIndex() : -1;
+	}
+	// Moves to group iGroup (out of range: group 0) and rebuilds the list.
+	public bool SetCurrentGroupIndex(sbyte cType, int iGroup)
+	{
+		SellazaAct7Table pTable = GetTable(cType);
+		if (pTable == null)
+			return false;
+
+		bool bRet = pTable.MoveToGroup(iGroup);
+		pTable.RefreshTable();
+		return bRet;
+	}
+	protected Group FindGroup(string sId)
+	{
+		return (Group)new SellazaAct7Lists.ListManager(m_pActFW, 'G').Find(sId);
 	}
 }

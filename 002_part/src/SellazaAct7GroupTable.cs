@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using SellazaAct7Lists;
 using Act.Framework;
 using Act.Framework.Groups;
+using Act.Framework.ComponentModel;
 
 //##################################################
 //SellazaAct7GroupTable
@@ -144,5 +146,132 @@ internal partial class SellazaAct7GroupTable : SellazaAct7Table
 	{
 		// No group-specific flags; all handling is left to the base class.
 		return base.SetFlag(sFlag, bValue);
+	}
+
+	//##################################################
+	//Open
+	//
+	//##################################################
+	public override bool Open()
+	{
+		// The list is built by RefreshTable, which the framework calls after Open.
+		return true;
+	}
+	//##################################################
+	//Sort
+	//
+	//##################################################
+	public override bool Sort(string sField, bool bAscending)
+	{
+		m_sSortField		= sField;
+		m_bSortAscending	= bAscending;
+		return RefreshTable();
+	}
+	//##################################################
+	//GetFieldList
+	//
+	//##################################################
+	public override ArrayList GetFieldList()
+	{
+		return InternalGetFieldList(m_pActFW.Groups.GetFieldDescriptors(), "Group", m_bSortFieldList);
+	}
+	//##################################################
+	//GetCount
+	//
+	//##################################################
+	public override int GetCount()
+	{
+		return m_pGroups.Count;
+	}
+	//##################################################
+	//MoveXX
+	//
+	//##################################################
+	public override bool MoveFirst()
+	{
+		return MoveToPos(0);
+	}
+	public override bool MoveNext()
+	{
+		return MoveToPos(m_iDBPos + 1);
+	}
+	public override bool MoveToPos(int iPos)
+	{
+		m_pGroup = (Group)InternalMoveToPos(m_pGroups, iPos);
+		return (m_pGroup != null);
+	}
+	public override bool MoveToRecord(string sId)
+	{
+		return MoveToPos(m_pGroups.IndexOf(sId));
+	}
+	//##################################################
+	//GetFieldAsString
+	//
+	//##################################################
+	public override string GetFieldAsString(string sFieldName)
+	{
+		return InternalGetFieldAsString(GetFieldDescriptor(sFieldName), m_pGroup);
+	}
+	//##################################################
+	//SetField(string)
+	//
+	//##################################################
+	public override bool SetField(string sFieldName, string sValue)
+	{
+		return InternalSetField(GetFieldDescriptor(sFieldName), m_pGroup, sValue);
+	}
+	//##################################################
+	//AddRecord
+	//
+	//##################################################
+	public override bool AddRecord()
+	{
+		m_pGroup		= m_pActFW.Groups.Create();
+		m_bAddingRecord	= true;
+		return true;
+	}
+	//##################################################
+	//SaveRecord
+	//
+	//##################################################
+	public override bool SaveRecord()
+	{
+		return InternalSaveRecord(m_pGroup);
+	}
+	//##################################################
+	//CancelRecord
+	//
+	//##################################################
+	public override bool CancelRecord()
+	{
+		m_pGroup = (Group)InternalCancelRecord(m_pGroups, m_pGroup);
+		return true;
+	}
+	//##################################################
+	//DeleteRecord
+	//
+	//##################################################
+	public override bool DeleteRecord(string sID, bool bDeleteChildren)
+	{
+		return InternalDeleteRecord(m_pGroups, sID, bDeleteChildren);
+	}
+	//##################################################
+	//RefreshTable
+	//
+	//##################################################
+	public override bool RefreshTable()
+	{
+		bool bRet;
+		bRet = m_pGroups.Load(m_sSortField, m_bSortAscending);
+		InternalRefresh(m_pGroups, m_pGroup);
+		return bRet;
+	}
+	//##################################################
+	//GetFieldDescriptor
+	//
+	//##################################################
+	protected DBFieldDescriptor GetFieldDescriptor(string sFieldName)
+	{
+		return m_pActFW.Groups.GetFieldDescriptor(sFieldName);
 	}
 }

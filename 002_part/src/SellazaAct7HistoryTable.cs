@@ -1,8 +1,8 @@
 using System;
+using System.Collections;
 using SellazaAct7Lists;
 using Act.Framework;
 using Act.Framework.Histories;
-using Act.Framework.Views;
 
 //##################################################
 //SellazaAct7HistoryTable
@@ -138,5 +138,112 @@ internal partial class SellazaAct7HistoryTable : SellazaAct7Table
 	{
 		// No history-specific flags; all handling is left to the base class.
 		return base.SetFlag(sFlag, bValue);
+	}
+
+	//##################################################
+	//Sort
+	//
+	//##################################################
+	public override bool Sort(string sTypes, string sField, bool bAscending)
+	{
+		// Types do not apply to histories; this forwards to the two-argument sort.
+		return Sort(sField, bAscending);
+	}
+	//##################################################
+	//GetFieldList
+	//
+	//##################################################
+	public override ArrayList GetFieldList()
+	{
+		return InternalGetFieldList(m_pActFW.Histories.GetFieldDescriptors(), "History", m_bSortFieldList);
+	}
+	//##################################################
+	//MoveXX
+	//
+	//##################################################
+	public override bool MoveFirst()
+	{
+		return MoveToPos(0);
+	}
+	public override bool MoveNext()
+	{
+		return MoveToPos(m_iDBPos + 1);
+	}
+	public override bool MoveToPos(int iPos)
+	{
+		m_pCurrentHistory = (History)InternalMoveToPos(m_pHistories, iPos);
+		return (m_pCurrentHistory != null);
+	}
+	public override bool MoveToRecord(string sId)
+	{
+		return MoveToPos(m_pHistories.IndexOf(sId));
+	}
+	//##################################################
+	//GetFieldAsXX
+	//
+	//##################################################
+	public override string GetFieldAsString(string sFieldName)
+	{
+		return InternalGetFieldAsString(m_pActFW.Histories.GetFieldDescriptor(sFieldName), m_pCurrentHistory);
+	}
+	public override DateTime GetFieldAsDate(string sFieldName)
+	{
+		return InternalGetFieldAsDate(m_pActFW.Histories.GetFieldDescriptor(sFieldName), m_pCurrentHistory);
+	}
+	public override int GetFieldAsInt(string sFieldName)
+	{
+		return InternalGetFieldAsInt(m_pActFW.Histories.GetFieldDescriptor(sFieldName), m_pCurrentHistory);
+	}
+	public override bool GetFieldAsBool(string sFieldName)
+	{
+		return InternalGetFieldAsBool(m_pActFW.Histories.GetFieldDescriptor(sFieldName), m_pCurrentHistory);
+	}
+	//##################################################
+	//SetField(string)
+	//
+	//##################################################
+	public override bool SetField(string sFieldName, string sValue)
+	{
+		Module.SellazaLogWrite("SellazaAct7HistoryTable::SetField(" + sFieldName + ", " + sValue + ")");
+		return InternalSetField(m_pActFW.Histories.GetFieldDescriptor(sFieldName), m_pCurrentHistory, sValue);
+	}
+	//##################################################
+	//User Actions
+	//
+	//##################################################
+	public override bool AddRecord()
+	{
+		m_pCurrentHistory	= m_pActFW.Histories.Create();
+		m_bAddingRecord		= true;
+		return true;
+	}
+	public override bool EditRecord()
+	{
+		// Nothing to prepare before editing a history, so this always succeeds.
+		return true;
+	}
+	public override bool SaveRecord()
+	{
+		return InternalSaveRecord(m_pCurrentHistory);
+	}
+	public override bool CancelRecord()
+	{
+		m_pCurrentHistory = (History)InternalCancelRecord(m_pHistories, m_pCurrentHistory);
+		return true;
+	}
+	public override bool DeleteRecord(string sID, bool bDeleteChildren)
+	{
+		return InternalDeleteRecord(m_pHistories, sID, bDeleteChildren);
+	}
+	//##################################################
+	//RefreshTable
+	//
+	//##################################################
+	public override bool RefreshTable()
+	{
+		bool bRet;
+		bRet = m_pHistories.Load(m_sSortField, m_bSortAscending);
+		InternalRefresh(m_pHistories, m_pCurrentHistory);
+		return bRet;
 	}
 }

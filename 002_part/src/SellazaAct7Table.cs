@@ -7,10 +7,8 @@ using Act.Framework.Contacts;
 using Act.Framework.ComponentModel;
 using Act.Framework.Database;
 using Act.Framework.MutableEntities;
-using Act.Framework.Views;
 using Act.Framework.Groups;
 using Act.Framework.Histories;
-using Act.Shared.Collections;
 using Act.Framework.Phones;
 
 //##################################################
@@ -250,8 +248,7 @@ internal abstract partial class SellazaAct7Table
 		}
 		catch (Exception e)
 		{
-			// This log line names the double getter, not the binary one.
-			Module.SellazaErrorLogWrite("InternalGetFieldAsDouble(" + pFieldDesc.ColumnName + ")", null);
+			Module.SellazaErrorLogWrite("InternalGetFieldAsBinary(" + pFieldDesc.ColumnName + ")", null);
 			Module.SellazaErrorLogWrite(e.ToString(), e);
 		}
 
@@ -377,5 +374,354 @@ internal abstract partial class SellazaAct7Table
 		// Five fields, each followed by a newline, including the last, so callers can split on
 		// "\n".
 		return sDisplayName + "\n" + sFieldName + "\n" + sFieldType + "\n" + sTableName + "\n" + sFlags + "\n";
+	}
+	//##################################################
+	//SellazaAct7Table
+	//
+	//##################################################
+	public SellazaAct7Table(ActFramework pActFW)
+	{
+		m_pActFW		= pActFW;
+		m_iDBPos		= -1;
+		m_bAddingRecord	= false;
+		m_sSortField	= "";
+		m_bSortAscending	= true;
+		m_sSortTypes	= "";
+		m_gGroupsList	= null;
+		m_gDefaultGroup	= null;
+		m_iOnGroup		= 0;
+		m_bSortFieldList	= false;
+		m_pParent		= null;
+	}
+
+	//##################################################
+	//SellazaAct7Table
+	//
+	//##################################################
+	public SellazaAct7Table()
+	{
+		m_pActFW	= null;
+		m_iDBPos	= -1;
+	}
+
+	//### PARENT ###
+	//The record that SortByParent named; new records are linked to it.
+	protected MutableEntity	m_pParent;
+
+	//##################################################
+	//SetFlag
+	//
+	//##################################################
+	public virtual bool SetFlag(string sFlag, bool bValue)
+	{
+		if (sFlag == "SortFieldList")
+		{
+			m_bSortFieldList = bValue;
+			return true;
+		}
+
+		return false;
+	}
+
+	//##################################################
+	//Sort(parent)
+	//
+	//Lists only the records linked to pParent.
+	//##################################################
+	public virtual bool Sort(MutableEntity pParent, string sField, bool bAscending)
+	{
+		m_pParent = pParent;
+		return Sort(sField, bAscending);
+	}
+
+	//***** HELPERS *****
+	//##################################################
+	//InternalRefresh
+	//
+	//Keeps the records of the parent and the current group, and finds the current record in the
+	//loaded list.
+	//##################################################
+	protected bool InternalRefresh(ListManager pList, MutableEntity pCurrent)
+	{
+		pList.KeepLinkedTo(m_pParent);
+		if ((m_gGroupsList != null) && (m_iOnGroup < m_gGroupsList.Count))
+		{
+			pList.KeepLinkedTo((Group)m_gGroupsList[m_iOnGroup]);
+		}
+
+		m_iDBPos = (pCurrent != null) ? pList.IndexOf(pCurrent.ID.ToString()) : -1;
+		return true;
+	}
+	//##################################################
+	//InternalMoveToPos
+	//
+	//The record at iPos, or null past the end.
+	//##################################################
+	protected MutableEntity InternalMoveToPos(ListManager pList, int iPos)
+	{
+		m_bAddingRecord = false;
+		m_iDBPos = iPos;
+		return pList.GetAt(iPos);
+	}
+	//##################################################
+	//InternalSaveRecord
+	//
+	//##################################################
+	protected bool InternalSaveRecord(MutableEntity pItem)
+	{
+		bool bRet;
+		bRet = false;
+
+		try
+		{
+			// A new record joins the parent named by SortByParent and the default group.
+			if (m_bAddingRecord)
+			{
+				if (m_pParent != null)
+					pItem.Link(m_pParent);
+				if (m_gDefaultGroup != null)
+					pItem.Link(m_gDefaultGroup);
+			}
+
+			pItem.Update();
+			m_bAddingRecord = false;
+			bRet = true;
+		}
+		catch (Exception e)
+		{
+			Module.SellazaErrorLogWrite(e.ToString(), e);
+		}
+
+		return bRet;
+	}
+	//##################################################
+	//InternalCancelRecord
+	//
+	//Undoes the edits; a new record is dropped and the record at the current position comes back.
+	//##################################################
+	protected MutableEntity InternalCancelRecord(ListManager pList, MutableEntity pItem)
+	{
+		if (m_bAddingRecord)
+		{
+			m_bAddingRecord = false;
+			return pList.GetAt(m_iDBPos);
+		}
+
+		if (pItem != null)
+			pItem.CancelUpdate();
+		return pItem;
+	}
+	//##################################################
+	//InternalDeleteRecord
+	//
+	//##################################################
+	protected bool InternalDeleteRecord(ListManager pList, string sID, bool bDeleteChildren)
+	{
+		MutableEntity pItem;
+		pItem = pList.GetAt(pList.IndexOf(sID));
+		if (pItem == null)
+			return false;
+
+		// The children are the records linked to this one, e.g. a contact's notes.
+		if (bDeleteChildren)
+		{
+			foreach (MutableEntity pChild in pItem.GetLinkedEntities())
+				pChild.Delete();
+		}
+
+		pItem.Delete();
+		return true;
+	}
+	//##################################################
+	//InternalGetFieldList
+	//
+	//##################################################
+	protected ArrayList InternalGetFieldList(DBFieldDescriptor[] pFields, string sTableName, bool bSort)
+	{
+		ArrayList aRet;
+		aRet = new ArrayList();
+
+		foreach (DBFieldDescriptor pField in pFields)
+		{
+			string sDisplayName;
+			sDisplayName = FixDisplayName(Module.FixDisplayNameCapitlization(pField.DisplayName));
+			aRet.Add(CreateFieldInfo(sDisplayName, pField.ColumnName, FixFieldType(pField.ColumnName, pField.ACTFieldType.ToString()), sTableName, ""));
+		}
+
+		// Each entry starts with its display name, so sorting the entries sorts by display name.
+		if (bSort)
+			aRet.Sort(StringComparer.OrdinalIgnoreCase);
+
+		return aRet;
+	}
+	//##################################################
+	//InternalGetFieldAsString
+	//
+	//##################################################
+	protected string InternalGetFieldAsString(DBFieldDescriptor pFieldDesc, MutableEntity pItem)
+	{
+		string sRet;
+		sRet = "";
+
+		try
+		{
+			if ((pFieldDesc != null) && (pItem != null))
+			{
+				Object o;
+				o = pFieldDesc.GetValue(pItem);
+				if (pFieldDesc is PhoneNumberFieldDescriptor)
+					sRet = GetPhoneFieldAsString(pFieldDesc.ColumnName, pItem);
+				else if (o is DateTime)
+					sRet = Module.DateTimeToSellazaString((DateTime)o);
+				else
+					sRet = Convert.ToString(o, System.Globalization.CultureInfo.InvariantCulture);
+			}
+		}
+		catch (Exception e)
+		{
+			Module.SellazaErrorLogWrite(e.ToString(), e);
+		}
+
+		return sRet;
+	}
+	//##################################################
+	//InternalGetFieldAsDate
+	//
+	//##################################################
+	protected DateTime InternalGetFieldAsDate(DBFieldDescriptor pFieldDesc, Object pItem)
+	{
+		Object o;
+		o = InternalGetValue(pFieldDesc, pItem, typeof(DateTime));
+		return (o != null) ? (DateTime)o : DateTime.MinValue;
+	}
+	//##################################################
+	//InternalGetFieldAsInt
+	//
+	//##################################################
+	protected int InternalGetFieldAsInt(DBFieldDescriptor pFieldDesc, Object pItem)
+	{
+		Object o;
+		o = InternalGetValue(pFieldDesc, pItem, typeof(int));
+		return (o != null) ? (int)o : 0;
+	}
+	//##################################################
+	//InternalGetFieldAsBool
+	//
+	//##################################################
+	protected bool InternalGetFieldAsBool(DBFieldDescriptor pFieldDesc, Object pItem)
+	{
+		Object o;
+		o = InternalGetValue(pFieldDesc, pItem, typeof(bool));
+		return (o != null) && (bool)o;
+	}
+	//##################################################
+	//InternalGetFieldAsDouble
+	//
+	//##################################################
+	protected double InternalGetFieldAsDouble(DBFieldDescriptor pFieldDesc, Object pItem)
+	{
+		Object o;
+		o = InternalGetValue(pFieldDesc, pItem, typeof(double));
+		return (o != null) ? (double)o : 0;
+	}
+	//##################################################
+	//InternalGetValue
+	//
+	//The value converted to pType; null for no field, no record, no value or one that does not
+	//convert.
+	//##################################################
+	protected Object InternalGetValue(DBFieldDescriptor pFieldDesc, Object pItem, Type pType)
+	{
+		Object o;
+		o = null;
+
+		try
+		{
+			if ((pFieldDesc != null) && (pItem != null))
+			{
+				o = pFieldDesc.GetValue(pItem);
+				if (o != null)
+					o = Convert.ChangeType(o, pType, System.Globalization.CultureInfo.InvariantCulture);
+			}
+		}
+		catch (Exception e)
+		{
+			o = null;
+			Module.SellazaErrorLogWrite(e.ToString(), e);
+		}
+
+		return o;
+	}
+	//##################################################
+	//InternalSetField
+	//
+	//##################################################
+	protected virtual bool InternalSetField(DBFieldDescriptor pFieldDesc, Object pItem, ref bool bValue)
+	{
+		return InternalSetValue(pFieldDesc, pItem, bValue);
+	}
+	//##################################################
+	//InternalSetField
+	//
+	//##################################################
+	protected virtual bool InternalSetField(DBFieldDescriptor pFieldDesc, Object pItem, ref int iValue)
+	{
+		return InternalSetValue(pFieldDesc, pItem, iValue);
+	}
+	//##################################################
+	//InternalSetField
+	//
+	//##################################################
+	protected virtual bool InternalSetField(DBFieldDescriptor pFieldDesc, Object pItem, ref DateTime dValue)
+	{
+		return InternalSetValue(pFieldDesc, pItem, dValue);
+	}
+	//##################################################
+	//InternalSetField
+	//
+	//##################################################
+	protected virtual bool InternalSetField(DBFieldDescriptor pFieldDesc, MutableEntity pItem, string sValue)
+	{
+		// A phone field is parsed by the phone manager.
+		if ((pFieldDesc is PhoneNumberFieldDescriptor) && (pItem != null))
+		{
+			try
+			{
+				SetPhoneField((PhoneNumberFieldDescriptor)pFieldDesc, sValue, pItem);
+				return true;
+			}
+			catch (Exception e)
+			{
+				Module.SellazaErrorLogWrite(e.ToString(), e);
+				return false;
+			}
+		}
+
+		return InternalSetValue(pFieldDesc, pItem, sValue);
+	}
+	//##################################################
+	//InternalSetValue
+	//
+	//False for no field, no record or a value the field does not take.
+	//##################################################
+	protected bool InternalSetValue(DBFieldDescriptor pFieldDesc, Object pItem, Object pValue)
+	{
+		bool bRet;
+		bRet = false;
+
+		try
+		{
+			if (pFieldDesc != null)
+			{
+				pFieldDesc.SetValue(pItem, pValue);
+				bRet = true;
+			}
+		}
+		catch (Exception e)
+		{
+			Module.SellazaErrorLogWrite(e.ToString(), e);
+		}
+
+		return bRet;
 	}
 }

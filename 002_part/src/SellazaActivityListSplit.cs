@@ -45,6 +45,45 @@ internal partial class SellazaActivityListSplit
 
 	protected DateTime m_dtStart;
 	protected DateTime m_dtEnd;
+
+	/// <summary>
+	/// Makes one item for each activity type id in m_sTypes (comma-separated; empty means every
+	/// type) over the date range, then loads the list in the sort order, keeping the activities
+	/// that fall into an item.
+	/// </summary>
+	protected void CreateBaseListItems()
+	{
+		if (m_sTypes == null || m_sTypes.Trim().Length == 0)
+		{
+			foreach (ActivityType pType in m_pActFW.Activities.GetActivityTypes())
+				AddListItem(pType.ActivityTypeId, m_dtStart, m_dtEnd);
+		}
+		else
+		{
+			foreach (string sType in m_sTypes.Split(','))
+				AddListItem(int.Parse(sType.Trim()), m_dtStart, m_dtEnd);
+		}
+
+		m_pList.Load(m_pSort.FieldName, m_pSort.Ascending);
+		m_pList.Keep(IsInList);
+	}
+
+	/// <summary>
+	/// True when the activity's type and start fall into one of the items.
+	/// </summary>
+	protected bool IsInList(Act.Framework.MutableEntities.MutableEntity pActivity)
+	{
+		object pType = m_pActFW.Activities.GetFieldDescriptor("Type").GetValue(pActivity);
+		object pStart = m_pActFW.Activities.GetFieldDescriptor("StartTime").GetValue(pActivity);
+		DateTime dtStart = (pStart != null) ? (DateTime)pStart : m_dtStart;
+
+		foreach (SellazaListItem pItem in m_aList)
+		{
+			if (pType != null && (int)pType == pItem.m_iActivityTypeId && dtStart >= pItem.m_dtStart && dtStart <= pItem.m_dtEnd)
+				return true;
+		}
+		return false;
+	}
 }
 
 /// <summary>
