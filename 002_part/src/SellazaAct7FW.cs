@@ -190,19 +190,19 @@ internal class SellazaAct7FW
 	public bool Sort(sbyte cType, string sField, bool bAscending)
 	{
 		SellazaAct7Table pTable = GetTable(cType);
-		return (pTable != null) && pTable.Sort(sField, bAscending);
+		return (pTable != null) && pTable.Sort(null, "", sField, bAscending);
 	}
 	public bool Sort(sbyte cType, string sTypes, string sField, bool bAscending)
 	{
 		SellazaAct7Table pTable = GetTable(cType);
-		return (pTable != null) && pTable.Sort(sTypes, sField, bAscending);
+		return (pTable != null) && pTable.Sort(null, sTypes, sField, bAscending);
 	}
 	// Only the records linked to the parent record of type cParentType and id sData.
 	public bool Sort(sbyte cType, sbyte cParentType, string sData, string sField, bool bAscending)
 	{
 		SellazaAct7Table pTable = GetTable(cType);
 		MutableEntity pParent = new SellazaAct7Lists.ListManager(m_pActFW, (char)Module.ToHelperDllType(cParentType)).Find(sData);
-		return (pTable != null) && (pParent != null) && pTable.Sort(pParent, sField, bAscending);
+		return (pTable != null) && (pParent != null) && pTable.Sort(pParent, "", sField, bAscending);
 	}
 
 	//##################################################

@@ -426,12 +426,12 @@ internal abstract partial class SellazaAct7Table
 	//##################################################
 	//Sort(parent)
 	//
-	//Lists only the records linked to pParent.
+	//Lists only the records linked to pParent; all of them for none.
 	//##################################################
-	public virtual bool Sort(MutableEntity pParent, string sField, bool bAscending)
+	public virtual bool Sort(MutableEntity pParent, string sTypes, string sField, bool bAscending)
 	{
 		m_pParent = pParent;
-		return Sort(sField, bAscending);
+		return Sort(sTypes, sField, bAscending);
 	}
 
 	//***** HELPERS *****
