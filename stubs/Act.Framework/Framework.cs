@@ -23,8 +23,8 @@ namespace Act.Framework
 	{
 		public readonly EntityManager<Contact> Contacts = new EntityManager<Contact>("Contact");
 		public readonly EntityManager<Company> Companies = new EntityManager<Company>("Company");
-		public readonly EntityManager<Group> Groups = new EntityManager<Group>("Group", "Name");
-		public readonly EntityManager<Note> Notes = new EntityManager<Note>("Note", "Memo");
+		public readonly EntityManager<Group> Groups = new EntityManager<Group>("Group", "Name", "Character");
+		public readonly EntityManager<Note> Notes = new EntityManager<Note>("Note", "Memo", "YesNo");
 		public readonly HistoryManager Histories = new HistoryManager();
 		public readonly ActivityManager Activities = new ActivityManager();
 		public readonly EntityManager<Opportunity> Opportunities = new EntityManager<Opportunity>("Opportunity");
