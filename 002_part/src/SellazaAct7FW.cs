@@ -119,7 +119,8 @@ internal class SellazaAct7FW
 		bRet = true;
 		foreach (SellazaAct7Table pTable in GetTables())
 		{
-			bRet = pTable.Open() && pTable.RefreshTable() && bRet;
+			bRet = pTable.Open() && bRet;
+			pTable.RefreshTable();
 		}
 		return bRet;
 	}
