@@ -427,12 +427,10 @@ namespace Act.Framework.Activities
 	public class ActivityType
 	{
 		public readonly int ActivityTypeId;
-		public readonly string Name;
 
-		internal ActivityType(int iActivityTypeId, string sName)
+		internal ActivityType(int iActivityTypeId)
 		{
 			ActivityTypeId = iActivityTypeId;
-			Name = sName;
 		}
 	}
 
@@ -452,10 +450,10 @@ namespace Act.Framework.Activities
 			return (ActivityFieldDescriptor)base.GetFieldDescriptor(sColumnName);
 		}
 
-		// A fixed system list.
+		// A fixed system list: 1 call, 2 meeting, 3 to-do.
 		public ActivityType[] GetActivityTypes()
 		{
-			return new ActivityType[] { new ActivityType(1, "Call"), new ActivityType(2, "Meeting"), new ActivityType(3, "To-do") };
+			return new ActivityType[] { new ActivityType(1), new ActivityType(2), new ActivityType(3) };
 		}
 	}
 }
