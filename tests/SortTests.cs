@@ -55,6 +55,21 @@ public unsafe class SortTests
     }
 
     [Fact]
+    public void RefusedSortByParentLeavesTheHistoriesUnnarrowed()
+    {
+        string[] a = { Add('A', "Name", U()), Add('A', "Name", U()) };
+        foreach (string c in a)
+        {
+            Assert.True(ByParent('D', 'A', c));
+            Assert.True(Module.CompleteRecordUsingCode(T('D'), W(Add('D', "Type", 1, "Regarding", U())), false, W("3")));
+        }
+        int iHistories = Count('H');
+        Assert.False(ByParent('H', 'A', a[0]));
+        Add('N', "Text", U());
+        Assert.Equal(iHistories, Count('H'));
+    }
+
+    [Fact]
     public void SetFlagTakesSortFieldListEverywhereAndSubRecordOnOpportunities()
     {
         foreach (char c in "ACDTGHNOMS")

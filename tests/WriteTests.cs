@@ -82,14 +82,17 @@ public unsafe class WriteTests
     {
         string cid = Add('A', "Name", U());
         Assert.True(Under('D', cid));
-        Under('H', cid); // histories do not sort (false); the list is narrowed at the next refresh
         string id = Add('D', "Type", 2, "Regarding", U());
+        int iHistories = Count('H');
         Assert.Equal(1, Count('D'));
         Assert.True(Module.CompleteRecordUsingCode(T('D'), W(id), false, W("4")));
         Assert.Equal(0, Count('D'));
-        Assert.Equal(1, Count('H'));
-        Assert.True(Module.MoveFirst(T('H')));
+        Assert.Equal(iHistories + 1, Count('H'));
+        Assert.True(Module.MoveToPos(T('H'), iHistories));
         Assert.Equal(4, Int('H', "Type"));
+        // The history is linked to the contact, as the activity was: it goes with the contact.
+        Assert.True(Module.DeleteRecord(T('A'), W(cid), true));
+        Assert.Equal(iHistories, Count('H'));
     }
 
     [Fact]

@@ -426,12 +426,17 @@ internal abstract partial class SellazaAct7Table
 	//##################################################
 	//Sort(parent)
 	//
-	//Lists only the records linked to pParent; all of them for none.
+	//Lists only the records linked to pParent; all of them for none. A refused sort keeps the
+	//parent it had.
 	//##################################################
 	public virtual bool Sort(MutableEntity pParent, string sTypes, string sField, bool bAscending)
 	{
+		MutableEntity pWas = m_pParent;
 		m_pParent = pParent;
-		return Sort(sTypes, sField, bAscending);
+		if (Sort(sTypes, sField, bAscending))
+			return true;
+		m_pParent = pWas;
+		return false;
 	}
 
 	//***** HELPERS *****
