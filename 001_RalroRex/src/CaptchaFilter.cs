@@ -23,9 +23,13 @@ namespace RalroRex
 
                         int iExpected = 4096;
                         byte[] ba = new byte[iExpected];
-                       // iExpected now holds the byte count Read returned, so only those bytes are
-                       // decoded.
-                       iExpected = e.Response.GetResponseStream().Read(ba, 0, iExpected);
+                       // Read until the body ends or the buffer is full; iExpected then holds the byte
+                       // count read, so only those bytes are decoded.
+                       System.IO.Stream stream = e.Response.GetResponseStream();
+                       int iRead;
+                       iExpected = 0;
+                       while (iExpected < ba.Length && (iRead = stream.Read(ba, iExpected, ba.Length - iExpected)) > 0)
+                           iExpected += iRead;
                         ASCIIEncoding enc = new ASCIIEncoding();
 
                         string debug = enc.GetString(ba, 0, iExpected);
@@ -34,6 +38,8 @@ namespace RalroRex
                         if (debug.IndexOf("Error=CaptchaRequired")>=0)
                         {
                             Exception ee = new Exception(debug);
+                            // The new exception hides the reply, so it is closed here.
+                            webResponse.Close();
                             throw ee;
                         }
 
